@@ -1,0 +1,14 @@
+using Xamarin.Forms;
+
+namespace TellaRa.View
+{
+    /// <summary>
+    /// Placeholder page with no content.
+    /// </summary>
+    public class YoutobeView : ContentPage
+    {
+        public YoutobeView()
+        {
+        }
+    }
+}
