@@ -1,7 +1,5 @@
 using TellaRa.Data;
-using TellaRa.Interfaces;
 using TellaRa.Model;
-using TellaRa.Pages;
 using TellaRa.ViewModel;
 using Newtonsoft.Json;
 using Plugin.Media.Abstractions;

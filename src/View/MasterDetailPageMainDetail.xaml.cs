@@ -1,7 +1,5 @@
 using Acr.UserDialogs;
 using TellaRa.Model;
-using TellaRa.Repository;
-using TellaRa.Service;
 using TellaRa.Util;
 using TellaRa.ViewModel;
 using System;
@@ -85,12 +83,12 @@ namespace TellaRa.View
             });
         }
 
-        private async void Carousel_OnItemSelected(object sender, SelectedItemChangedEventArgs e)
+        private async void Carousel_OnItemSelected(object sender, CurrentItemChangedEventArgs e)
         {
             if (_vm.ListBanner != null)
             {
                 // Waits the current banner's Intervalo in seconds before advancing; e.g. Intervalo
-                // 4 delays 4000 ms. Setting Position below raises ItemSelected again, so each
+                // 4 delays 4000 ms. Setting Position below raises CurrentItemChanged again, so each
                 // change schedules the next and the rotation keeps going by itself.
                 await Task.Delay(_vm.ListBanner[item].Intervalo * 1000);
 

@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Acr.UserDialogs;
 using TellaRa.Data;
+using TellaRa.Model;
 using TellaRa.Model.Response;
 using TellaRa.Util;
 using TellaRa.View;

@@ -5,9 +5,9 @@ namespace TellaRa.View
     /// <summary>
     /// Placeholder page with no content.
     /// </summary>
-    public class YoutobeView : ContentPage
+    public class YouTubePage : ContentPage
     {
-        public YoutobeView()
+        public YouTubePage()
         {
         }
     }

@@ -1,0 +1,7 @@
+namespace TellaRa.Model
+{
+    public class Imagem
+    {
+        public string NomeImagem { get; set; }
+    }
+}

@@ -1,0 +1,12 @@
+using SQLite;
+
+namespace TellaRa.Model
+{
+    public class Menu
+    {
+        [PrimaryKey]
+        public int Id { get; set; }
+
+        public string Descricao { get; set; }
+    }
+}

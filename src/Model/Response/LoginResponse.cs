@@ -1,0 +1,7 @@
+namespace TellaRa.Model.Response
+{
+    public class LoginResponse
+    {
+        public string Token { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace TellaRa.Model.Response
+{
+    public class OkResponse
+    {
+    }
+}

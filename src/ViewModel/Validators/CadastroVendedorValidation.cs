@@ -1,0 +1,22 @@
+using FluentValidation;
+
+namespace TellaRa.ViewModel.Validators
+{
+    public class CadastroVendedorValidation : AbstractValidator<CadastroVendedorViewModel>
+    {
+        public CadastroVendedorValidation()
+        {
+            RuleFor(x => x.Nome).NotEmpty().WithMessage("Informe o nome.");
+            RuleFor(x => x.Email).NotEmpty().WithMessage("Informe o e-mail.");
+            RuleFor(x => x.Cpf).NotEmpty().WithMessage("Informe o CPF.");
+            RuleFor(x => x.DataNascimento).NotEmpty().WithMessage("Informe a data de nascimento.");
+            RuleFor(x => x.CnpjLoja).NotEmpty().WithMessage("Informe o CNPJ da empresa.");
+            RuleFor(x => x.RazaoSocialLoja).NotEmpty().WithMessage("Informe a razão social da empresa.");
+            RuleFor(x => x.Cep).NotEmpty().WithMessage("Informe o CEP.");
+            RuleFor(x => x.Endereco).NotEmpty().WithMessage("Informe o endereço.");
+            RuleFor(x => x.Numero).NotEmpty().WithMessage("Informe o número.");
+            RuleFor(x => x.Bairro).NotEmpty().WithMessage("Informe o bairro.");
+            RuleFor(x => x.Cidade).NotNull().WithMessage("Selecione a cidade.");
+        }
+    }
+}

@@ -1,0 +1,27 @@
+// Stand-in for the Rg.Plugins.Popup package (not served): a popup is shown as a modal page.
+using System.Threading.Tasks;
+using Rg.Plugins.Popup.Pages;
+using Xamarin.Forms;
+
+namespace Rg.Plugins.Popup.Pages
+{
+    public class PopupPage : ContentPage
+    {
+    }
+}
+
+namespace Rg.Plugins.Popup.Extensions
+{
+    public static class NavigationExtension
+    {
+        public static Task PushPopupAsync(this INavigation navigation, PopupPage page, bool animate = true)
+        {
+            return navigation.PushModalAsync(page, animate);
+        }
+
+        public static Task PopPopupAsync(this INavigation navigation, bool animate = true)
+        {
+            return navigation.PopModalAsync(animate);
+        }
+    }
+}
