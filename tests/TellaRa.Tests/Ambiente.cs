@@ -1,0 +1,133 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Net.Http.Json;
+using System.Threading;
+using Host;
+using Microsoft.AspNetCore.Builder;
+using TellaRa;
+using TellaRa.Util;
+using TellaRa.View;
+using Xamarin.Forms;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace TellaRa.Tests
+{
+    /// <summary>
+    /// The app as the platform stand-in starts it, against the back end stand-in started in this
+    /// process on a free loopback port, with its data in a folder of its own.
+    /// </summary>
+    public static class Ambiente
+    {
+        static readonly StringWriter Texto = new StringWriter();
+        static int _contador;
+
+        public static string Servidor { get; }
+
+        static Ambiente()
+        {
+            var pasta = Path.Combine(Path.GetTempPath(), "tellara-testes-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(pasta);
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", pasta);
+            Console.SetOut(TextWriter.Synchronized(Texto));
+
+            var api = ApiServer.Program.Criar(new[] { "--urls", "http://127.0.0.1:0" });
+            api.StartAsync().Wait();
+            Servidor = api.Urls.First() + "/";
+            Constants.UrlBase = Servidor;
+            Plataforma.Iniciar();
+        }
+
+        public static string Saida
+        {
+            get
+            {
+                lock (Texto)
+                    return Texto.ToString();
+            }
+        }
+
+        public static string EmailNovo() => $"membro{Interlocked.Increment(ref _contador)}@teste.example";
+
+        /// <summary>
+        /// Clears the stored session and the local database, then starts the app as the phone does.
+        /// </summary>
+        public static App Iniciar(bool limpar = true)
+        {
+            _ = Servidor;
+            if (limpar)
+            {
+                File.Delete(Path.Combine(Plataforma.PastaDados, "TellaRa.properties.xml"));
+                AppConstants.Instance.Database.ApagarDatabase();
+                AppConstants.Instance.UsuarioStatic = null;
+                Constants.Token = null;
+                Constants.IsLogin = Constants.PrimeiroAcesso = false;
+                Constants.EstaAbrindoOApp = true;
+            }
+            lock (Texto)
+                Texto.GetStringBuilder().Clear();
+
+            return Plataforma.Executar(() =>
+            {
+                var app = new App();
+                Plataforma.Abrir(app);
+                app.SendStart();
+                return app;
+            });
+        }
+
+        /// <summary>
+        /// Signs a new member up at the back end, then signs in through LoginPage.
+        /// </summary>
+        public static string Entrar(string perfil = "Vendedor")
+        {
+            var email = EmailNovo();
+            new HttpClient().PostAsJsonAsync(Servidor + "Usuario",
+                new { Nome = "Ana Souza", Email = email, Password = "segredo1", ConfirmPassword = "segredo1", PerfilId = perfil }).Wait();
+            Iniciar();
+            var vm = Em<ViewModel.LoginPageViewModel>(Atual());
+            vm.Email = email;
+            vm.Senha = "segredo1";
+            Plataforma.Executar(() => vm.EntrarCommand.Execute(null));
+            Esperar(() => Application.Current.MainPage is MasterDetailPageMain);
+            return email;
+        }
+
+        public static void Esperar(Func<bool> condicao, int segundos = 10)
+        {
+            var limite = DateTime.Now.AddSeconds(segundos);
+            while (!Plataforma.Executar(condicao))
+            {
+                if (DateTime.Now > limite)
+                    throw new TimeoutException("A condição não foi atingida. Saída:\n" + Saida);
+                Thread.Sleep(50);
+            }
+        }
+
+        /// <summary>
+        /// The page on top: the last modal, else the current page of the navigation shown.
+        /// </summary>
+        public static Page Atual()
+        {
+            return Plataforma.Executar(() =>
+            {
+                var principal = Application.Current.MainPage;
+                var modal = principal.Navigation.ModalStack.LastOrDefault();
+                var pagina = modal ?? (principal is MasterDetailPage menu ? menu.Detail : principal);
+                while (pagina is NavigationPage nav)
+                    pagina = nav.CurrentPage;
+                return pagina;
+            });
+        }
+
+        public static T Em<T>(Page pagina) => Plataforma.Executar(() => (T)pagina.BindingContext);
+
+        public static T Achar<T>(Element raiz) where T : Element =>
+            Plataforma.Executar(() => raiz.Descendants().OfType<T>().First());
+
+        public static void Executar(Action acao) => Plataforma.Executar(acao);
+    }
+}

@@ -1,0 +1,51 @@
+using System.Linq;
+using TellaRa.Util;
+using TellaRa.View;
+using Xamarin.Forms;
+using Xunit;
+using static TellaRa.Tests.Ambiente;
+
+namespace TellaRa.Tests
+{
+    public class InicioTests
+    {
+        [Fact]
+        public void SemTokenSalvoMostraLogin()
+        {
+            Iniciar();
+
+            Assert.IsType<LoginPage>(Atual());
+            Assert.Contains("[Página] LoginPage", Saida);
+        }
+
+        [Fact]
+        public void ComSessaoSalvaCarregaOMembroEMostraOMenuENaSegundaVezUsaOBancoLocal()
+        {
+            var email = Entrar();
+
+            Iniciar(limpar: false);
+
+            Assert.IsType<MasterDetailPageMain>(Application.Current.MainPage);
+            Assert.Equal(email, AppConstants.Instance.UsuarioStatic.Email);
+            Assert.NotNull(AppConstants.Instance.Database.BuscarUsuarioPorEmail(email).Result);
+            Assert.Equal(Model.TipoPerfilEnum.Vendedor, AppConstants.Instance.UsuarioStatic.Perfis.Single().TipoPerfil);
+        }
+
+        [Fact]
+        public void ComSessaoSalvaESemConexaoMostraConexaoPage()
+        {
+            Entrar();
+            var servidor = Constants.UrlBase;
+            Constants.UrlBase = "http://127.0.0.1:1/";
+            try
+            {
+                Iniciar(limpar: false);
+                Assert.IsType<ConexaoPage>(Atual());
+            }
+            finally
+            {
+                Constants.UrlBase = servidor;
+            }
+        }
+    }
+}
