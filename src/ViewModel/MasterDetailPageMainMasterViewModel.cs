@@ -19,6 +19,8 @@ namespace TellaRa.ViewModel
             MenuItems = new ObservableCollection<MasterDetailPageMainMenuItem>();
             MenuItems.Add(new MasterDetailPageMainMenuItem { Id = 1, Title = "Home", Icon = "ic_home_white_48dp.png", TargetType = typeof(MasterDetailPageMainDetail) });
             MenuItems.Add(new MasterDetailPageMainMenuItem { Id = 1, Title = "Favoritos", Icon = "ic_favorite.png", TargetType = typeof(GaleriaFavoritosPage) });
+            MenuItems.Add(new MasterDetailPageMainMenuItem { Id = 2, Title = "Catálogo", Icon = "ic_book_white_48dp.png", TargetType = typeof(CatalogoPage) });
+            MenuItems.Add(new MasterDetailPageMainMenuItem { Id = 3, Title = "Sorteios", Icon = "ic_card_giftcard_white_48dp.png", TargetType = typeof(SorteiosPage) });
             // Exactly one account entry is added. Logged in gives Sair, a stored registration flag
             // gives Entrar, and otherwise it is Cadastrar-se.
             if (Constants.IsLogin)

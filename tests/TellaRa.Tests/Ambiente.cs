@@ -55,23 +55,25 @@ namespace TellaRa.Tests
         /// <summary>
         /// Clears the stored session and the local database, then starts the app as the phone does.
         /// </summary>
-        public static App Iniciar(bool limpar = true)
+        public static App Iniciar(bool limpar = true, bool perguntarCadastro = false)
         {
             _ = Servidor;
-            if (limpar)
-            {
-                File.Delete(Path.Combine(Plataforma.PastaDados, "TellaRa.properties.xml"));
-                AppConstants.Instance.Database.ApagarDatabase();
-                AppConstants.Instance.UsuarioStatic = null;
-                Constants.Token = null;
-                Constants.IsLogin = Constants.PrimeiroAcesso = false;
-                Constants.EstaAbrindoOApp = true;
-            }
+            Thread.Sleep(100);
             lock (Texto)
                 Texto.GetStringBuilder().Clear();
 
+            // On the main thread, after the saves that the last run queued there.
             return Plataforma.Executar(() =>
             {
+                Constants.EstaAbrindoOApp = perguntarCadastro;
+                if (limpar)
+                {
+                    File.Delete(Path.Combine(Plataforma.PastaDados, "TellaRa.properties.xml"));
+                    AppConstants.Instance.Database.ApagarDatabase();
+                    AppConstants.Instance.UsuarioStatic = null;
+                    Constants.Token = null;
+                    Constants.IsLogin = Constants.PrimeiroAcesso = false;
+                }
                 var app = new App();
                 Plataforma.Abrir(app);
                 app.SendStart();
@@ -82,12 +84,12 @@ namespace TellaRa.Tests
         /// <summary>
         /// Signs a new member up at the back end, then signs in through LoginPage.
         /// </summary>
-        public static string Entrar(string perfil = "Vendedor")
+        public static string Entrar(string perfil = "Vendedor", bool perguntarCadastro = false)
         {
             var email = EmailNovo();
             new HttpClient().PostAsJsonAsync(Servidor + "Usuario",
                 new { Nome = "Ana Souza", Email = email, Password = "segredo1", ConfirmPassword = "segredo1", PerfilId = perfil }).Wait();
-            Iniciar();
+            Iniciar(perguntarCadastro: perguntarCadastro);
             var vm = Em<ViewModel.LoginPageViewModel>(Atual());
             vm.Email = email;
             vm.Senha = "segredo1";
@@ -123,11 +125,13 @@ namespace TellaRa.Tests
             });
         }
 
-        public static T Em<T>(Page pagina) => Plataforma.Executar(() => (T)pagina.BindingContext);
+        public static T Em<T>(BindableObject objeto) => Plataforma.Executar(() => (T)objeto.BindingContext);
 
         public static T Achar<T>(Element raiz) where T : Element =>
             Plataforma.Executar(() => raiz.Descendants().OfType<T>().First());
 
         public static void Executar(Action acao) => Plataforma.Executar(acao);
+
+        public static T Executar<T>(Func<T> funcao) => Plataforma.Executar(funcao);
     }
 }
