@@ -117,6 +117,16 @@ namespace TellaRa.View
             }
         }
 
+        /// <summary>
+        /// Leaving the page disposes the view model, which leaves topic Geral when every topic is
+        /// off.
+        /// </summary>
+        protected override void OnDisappearing()
+        {
+            ((ConfigNotificationViewModel)BindingContext).Dispose();
+            base.OnDisappearing();
+        }
+
         private void ListView_ItemTapped(object sender, ItemTappedEventArgs e)
         {
             ((ListView)sender).SelectedItem = null;

@@ -125,7 +125,8 @@ namespace ApiServer
                     return Erro(404, "Cadastro não encontrado.");
                 var resposta = complemento.DeepClone().AsObject();
                 resposta["Cidade"] = dados["Cidades"].AsArray().FirstOrDefault(c => (int)c["Id"] == (int)complemento["CidadeId"])?.DeepClone();
-                resposta["Sexo"] = complemento["SexoId"]?.DeepClone();
+                if (complemento["SexoId"] != null)
+                    resposta["Sexo"] = complemento["SexoId"].DeepClone();
                 return Ok(resposta);
             });
 

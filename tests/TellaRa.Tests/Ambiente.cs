@@ -34,7 +34,7 @@ namespace TellaRa.Tests
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", pasta);
             Console.SetOut(TextWriter.Synchronized(Texto));
 
-            var api = ApiServer.Program.Criar(new[] { "--urls", "http://127.0.0.1:0" });
+            var api = ApiServer.Program.Criar(new[] { "--urls", "http://127.0.0.1:0", "--Logging:LogLevel:Default=Warning" });
             api.StartAsync().Wait();
             Servidor = api.Urls.First() + "/";
             Constants.UrlBase = Servidor;
