@@ -6,6 +6,8 @@ using System.Net.Http.Json;
 using System.Threading;
 using Host;
 using Microsoft.AspNetCore.Builder;
+using Plugin.FirebasePushNotification;
+using System.Reflection;
 using TellaRa;
 using TellaRa.Util;
 using TellaRa.View;
@@ -65,14 +67,18 @@ namespace TellaRa.Tests
             // On the main thread, after the saves that the last run queued there.
             return Plataforma.Executar(() =>
             {
+                // A new process: only the stored properties and the database outlive it.
                 Constants.EstaAbrindoOApp = perguntarCadastro;
+                AppConstants.Instance.UsuarioStatic = null;
+                Constants.Token = null;
+                Constants.IsLogin = Constants.PrimeiroAcesso = false;
+                foreach (var evento in typeof(CrossFirebasePushNotification).GetEvents())
+                    typeof(CrossFirebasePushNotification).GetField(evento.Name, BindingFlags.Instance | BindingFlags.NonPublic)
+                        .SetValue(CrossFirebasePushNotification.Current, null);
                 if (limpar)
                 {
                     File.Delete(Path.Combine(Plataforma.PastaDados, "TellaRa.properties.xml"));
                     AppConstants.Instance.Database.ApagarDatabase();
-                    AppConstants.Instance.UsuarioStatic = null;
-                    Constants.Token = null;
-                    Constants.IsLogin = Constants.PrimeiroAcesso = false;
                 }
                 var app = new App();
                 Plataforma.Abrir(app);
