@@ -95,8 +95,7 @@ namespace TellaRa.ViewModel
         /// </summary>
         public string UrlPhoto { get; set; }
         /// <summary>
-        /// Sent on save but never assigned from the loaded profile, so an update sends whatever
-        /// value was set elsewhere.
+        /// Sent on save: the loaded profile's photo, or the one uploaded since.
         /// </summary>
         public string NomeImagem { get; set; }
 
@@ -485,6 +484,7 @@ namespace TellaRa.ViewModel
 
                         // A null or empty image name shows the bundled placeholder. Otherwise the
                         // photo is loaded from the server's profile storage path.
+                        NomeImagem = _cadastro.Data.NomeImagem;
                         if (_cadastro.Data.NomeImagem == null || _cadastro.Data.NomeImagem.Equals(string.Empty))
                         {
                             UrlPhoto = "ic_person_gray.png";

@@ -142,6 +142,8 @@ namespace TellaRa.Tests
             Executar(() => vm.SalvarCommand.Execute(null));
             Esperar(() => (string)Banco.Complementos[id]["Numero"] == "200");
             Assert.Equal("Rua XV", (string)Banco.Complementos[id]["Endereco"]);
+            Assert.Equal(vm.NomeImagem, (string)Banco.Complementos[id]["NomeImagem"]);
+            Assert.NotNull(vm.NomeImagem);
         }
 
         [Fact]

@@ -154,6 +154,32 @@ namespace TellaRa.Tests
         }
 
         [Fact]
+        public void ZoomAmpliaComPincaSemFicarMenorQueOOriginalEArrasta()
+        {
+            Iniciar();
+            var zoom = Executar(() => new ViewZoom("aurora_1.jpg", "Sofá Aurora"));
+            var painel = Achar<Extensions.PanContainer>(zoom);
+            var pinca = painel.GestureRecognizers.OfType<PinchGestureRecognizer>().Single();
+            var arrasto = painel.GestureRecognizers.OfType<PanGestureRecognizer>().Single();
+
+            Executar(() =>
+            {
+                pinca.SendPinchStarted(painel, Point.Zero);
+                pinca.SendPinch(painel, 1.5, Point.Zero);
+            });
+            Assert.Equal(1.5, painel.Content.Scale);
+            Executar(() => pinca.SendPinch(painel, 0.2, Point.Zero));
+            Assert.Equal(1, painel.Content.Scale);
+
+            Executar(() =>
+            {
+                arrasto.SendPanStarted(painel, 1);
+                arrasto.SendPan(painel, 30, -10, 1);
+            });
+            Assert.Equal((30d, -10d), (painel.Content.TranslationX, painel.Content.TranslationY));
+        }
+
+        [Fact]
         public void FavoritosMostraOsItensGuardadosComPesquisa()
         {
             Entrar();
