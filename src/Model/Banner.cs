@@ -6,8 +6,6 @@ namespace TellaRa.Model
 {
     public class Banner
     {
-        public int Id { get; set; }
-
         public string NomeImagem { get; set; }
 
         public string UrlExterna { get; set; }

@@ -6,7 +6,5 @@ namespace TellaRa.Model
     {
         [PrimaryKey]
         public int Id { get; set; }
-
-        public string Descricao { get; set; }
     }
 }

@@ -4,8 +4,6 @@ namespace TellaRa.Model
 {
     public class Sorteio
     {
-        public int Id { get; set; }
-
         public string Titulo { get; set; }
 
         public string Descricao { get; set; }

@@ -4,8 +4,6 @@ namespace TellaRa.Model
 {
     public class UsuarioComplemento
     {
-        public int UsuarioId { get; set; }
-
         public string CpfCnpj { get; set; }
 
         public string CreaAdb { get; set; }

@@ -8,10 +8,7 @@ namespace FFImageLoading.Cache
 {
     public enum CacheType
     {
-        Memory,
-        Disk,
-        All,
-        None
+        Disk
     }
 }
 

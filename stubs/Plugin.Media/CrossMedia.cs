@@ -37,17 +37,13 @@ namespace Plugin.Media.Abstractions
 {
     public enum PhotoSize
     {
-        Small,
         Medium,
-        Large,
-        Full,
         Custom,
         MaxWidthHeight
     }
 
     public enum CameraDevice
     {
-        Rear,
         Front
     }
 

@@ -204,6 +204,8 @@ namespace TellaRa.Tests
             Esperar(() => Atual() is PdfDocumentView && Achar<CustomWebView>(Atual()).Uri != null);
             Assert.True(Achar<CustomWebView>(Atual()).IsPdf);
             Assert.StartsWith("%PDF", File.ReadAllText(FileManager.GetFilePathFromRoot("CatalogoColchoesCyvomex2018.pdf")));
+            Executar(() => Atual().ToolbarItems.Single().Command.Execute(null));
+            Assert.Contains("[Compartilhar] Colchôes Cyvomex 2018 | Colchôes Cyvomex 2018 | " + FileManager.GetFilePathFromRoot("CatalogoColchoesCyvomex2018.pdf"), Saida);
 
             Executar(() => Atual().Navigation.PopAsync());
             Executar(() => botoes.Single(b => b.Text == "Hotelaria").SendClicked());
