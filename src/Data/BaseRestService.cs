@@ -90,13 +90,12 @@ namespace TellaRa.Data
         {
             try
             {
-                if (!TemConexao())
-                    return null;
-
                 if (authenticated)
                     request.AddHeader("Authorization", "Bearer " + Constants.Token);
 
-                return await new RestClient(Constants.GetUrl(resource)).ExecuteAsync(request);
+                // A request that never reached the server (no connection) answers null.
+                var response = await new RestClient(Constants.GetUrl(resource)).ExecuteAsync(request);
+                return response.ResponseStatus == ResponseStatus.Completed ? response : null;
             }
             catch (Exception)
             {

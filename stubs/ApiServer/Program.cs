@@ -164,7 +164,7 @@ namespace ApiServer
 
             app.MapPost("TopicoUsuario", (Topico topico) =>
             {
-                Banco.Topicos.Add(new Topico(topico.UsuarioId, topico.TopicoId));
+                Banco.Topicos.Add(topico);
                 return Ok(new { });
             });
 

@@ -83,8 +83,7 @@ namespace TellaRa.Tests
 
         static void EscolherCidade(Page pagina, string busca)
         {
-            Executar(() => pagina.BindingContext.GetType().GetProperty("StartCidades").GetValue(pagina.BindingContext)
-                .GetType().GetMethod("Execute").Invoke(pagina.BindingContext.GetType().GetProperty("StartCidades").GetValue(pagina.BindingContext), new object[] { null }));
+            Executar(() => ((System.Windows.Input.ICommand)pagina.BindingContext.GetType().GetProperty("StartCidades").GetValue(pagina.BindingContext)).Execute(null));
             var cidades = Assert.IsType<CidadesPage>(Atual());
             Executar(() => cidades.FindByName<SearchBar>("CidadeSearchBar").Text = busca);
             var lista = cidades.FindByName<ListView>("CidadeListView");
