@@ -76,6 +76,9 @@ namespace TellaRa
             if (userDb == null)
             {
                 userDb = await BuscarUsuarioApi(email);
+                // A member the server does not answer for is left unloaded.
+                if (userDb == null)
+                    return null;
 
                 await Database.SalvarUsuarioAsync(userDb);
                 foreach (Menu x in userDb.Menus)

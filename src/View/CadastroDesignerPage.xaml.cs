@@ -53,6 +53,7 @@ namespace TellaRa.View
 
                 var stream = file.GetStream();
                 var response = await App.RestService.PostFileAsync("Storage/Profile", stream, info, true);
+                stream.Dispose();
 
                 // Only a completed request with HTTP 200 counts; on any other result the view
                 // model keeps its previous image name and the photo is not shown.
@@ -73,6 +74,8 @@ namespace TellaRa.View
                         return imageStream;
                     });
                 }
+                else
+                    file.Dispose();
             };
 
             pickPhoto.Clicked += async (sender, args) =>
@@ -95,6 +98,7 @@ namespace TellaRa.View
 
                 var stream = file.GetStream();
                 var response = await App.RestService.PostFileAsync("Storage/Profile", stream, info, true);
+                stream.Dispose();
 
                 if (response != null && response.StatusCode == System.Net.HttpStatusCode.OK && response.ResponseStatus == ResponseStatus.Completed)
                 {
@@ -109,6 +113,8 @@ namespace TellaRa.View
                         return imageStream;
                     });
                 }
+                else
+                    file.Dispose();
             };
 
             // Navigation is passed so the view model can push the city list and leave after

@@ -59,6 +59,7 @@ namespace TellaRa.View
                 var fileInfo = new FileInfo(file.Path);
                 var stream = file.GetStream();
                 var response = await App.RestService.PostFileAsync($"Storage/Profile", stream, fileInfo, true);
+                stream.Dispose();
 
                 // The view model keeps its old NomeImagem and the preview stays unchanged unless
                 // the request completed with HTTP 200.
@@ -78,6 +79,8 @@ namespace TellaRa.View
                         return photoStream;
                     });
                 }
+                else
+                    file.Dispose();
             };
 
             pickPhoto.Clicked += async (object sender, EventArgs args) =>
@@ -98,6 +101,7 @@ namespace TellaRa.View
                 var fileInfo = new FileInfo(file.Path);
                 var stream = file.GetStream();
                 var response = await App.RestService.PostFileAsync($"Storage/Profile", stream, fileInfo, true);
+                stream.Dispose();
 
                 if (response != null && response.StatusCode == System.Net.HttpStatusCode.OK && response.ResponseStatus == RestSharp.ResponseStatus.Completed)
                 {
@@ -110,6 +114,8 @@ namespace TellaRa.View
                         return photoStream;
                     });
                 }
+                else
+                    file.Dispose();
             };
 
             BindingContext = vm = new CadastroVendedorViewModel(Navigation);

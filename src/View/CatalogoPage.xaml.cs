@@ -47,11 +47,12 @@ namespace TellaRa.View
                     try
                     {
                         // Any exception thrown while building PdfDocumentView or pushing it is
-                        // swallowed. The tap then does nothing visible, and no error is reported.
+                        // caught and reported in an alert.
                         await this.Navigation.PushAsync(new PdfDocumentView(doc));
                     }
                     catch
                     {
+                        await DisplayAlert("Erro", "Não foi possível abrir o catálogo.", "Ok");
                     }
                 }
             };
@@ -78,6 +79,7 @@ namespace TellaRa.View
                     }
                     catch
                     {
+                        await DisplayAlert("Erro", "Não foi possível abrir o catálogo.", "Ok");
                     }
                 }
             };
@@ -104,6 +106,7 @@ namespace TellaRa.View
                     }
                     catch
                     {
+                        await DisplayAlert("Erro", "Não foi possível abrir o catálogo.", "Ok");
                     }
                 }
             };
@@ -130,6 +133,7 @@ namespace TellaRa.View
                     }
                     catch
                     {
+                        await DisplayAlert("Erro", "Não foi possível abrir o catálogo.", "Ok");
                     }
                 }
             };
@@ -156,6 +160,7 @@ namespace TellaRa.View
                     }
                     catch
                     {
+                        await DisplayAlert("Erro", "Não foi possível abrir o catálogo.", "Ok");
                     }
                 }
             };
@@ -184,6 +189,7 @@ namespace TellaRa.View
                     }
                     catch
                     {
+                        await DisplayAlert("Erro", "Não foi possível abrir o catálogo.", "Ok");
                     }
                 }
             };

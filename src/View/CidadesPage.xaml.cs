@@ -23,9 +23,9 @@ namespace TellaRa.View
 
         private void OnTextChanged(object sender, TextChangedEventArgs e)
         {
-            var texto = CidadeSearchBar.Text;
-            // Always filters the full list, so deleting characters widens the results again; the
-            // match is a case-insensitive substring of CidadeUf.
+            var texto = CidadeSearchBar.Text ?? string.Empty;
+            // Always filters the full list, so deleting characters or clearing the search widens
+            // the results again; the match is a case-insensitive substring of CidadeUf.
             CidadeListView.ItemsSource = _cidades.Where(x => x.CidadeUf.ToLower().Contains(texto.ToLower()));
         }
 

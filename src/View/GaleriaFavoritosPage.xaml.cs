@@ -25,9 +25,8 @@ namespace TellaRa.View
         {
             try
             {
-                // Text can be null when the search box is cleared; the resulting exception is
-                // swallowed below, leaving the previous filtered list on screen.
-                string keyword = ItemSearchBar.Text.ToLower();
+                // Text is null when the search box is cleared, which matches every item again.
+                string keyword = (ItemSearchBar.Text ?? string.Empty).ToLower();
                 // Filters the full ListGaleriaItem each time, so shortening the keyword widens
                 // results again; Referencia may be null, Titulo is assumed not to be.
                 List<GaleriaItem> list_GaleriaItem_filter = _vm.ListGaleriaItem.Where(c => c.Titulo.ToLower().Contains(keyword) || (c.Referencia != null && c.Referencia.ToLower().Contains( keyword))).ToList();

@@ -28,9 +28,9 @@ namespace TellaRa.View
         {
             try
             {
-                // Both sides are lowercased so matching ignores case; an empty keyword matches
-                // every item.
-                var keyword = ItemSearchBar.Text.ToLower();
+                // Both sides are lowercased so matching ignores case; an empty or cleared keyword
+                // matches every item.
+                var keyword = (ItemSearchBar.Text ?? string.Empty).ToLower();
                 var filterCategory = vm.ListGaleriaItem.Where(c => c.Titulo.ToLower().Contains(keyword) 
                 || (c.Referencia != null ? c.Referencia.ToLower().Contains(keyword) : false)).ToList();
 

@@ -15,6 +15,7 @@ namespace TellaRa.View
     {
         private MainViewModel _vm;
         private int item = 0;
+        private int _mudancas = 0;
 
         public MasterDetailPageMainDetail()
         {
@@ -53,7 +54,7 @@ namespace TellaRa.View
                 // thread from the pool thread.
                 Device.BeginInvokeOnMainThread(async () => {
                     if (await DisplayAlert("Completar cadastro?",
-                       $"Olá {AppConstants.Instance.UsuarioStatic.Nome}, gostariamos de lhe conhecer melhor!\nDeseja Completar seu cadastro agora?",
+                       $"Olá {AppConstants.Instance.UsuarioStatic?.Nome}, gostariamos de lhe conhecer melhor!\nDeseja Completar seu cadastro agora?",
                        "Sim", "Mais Tarde"))
                     {
                         // The user is checked again because it may have changed during the delay
@@ -85,15 +86,21 @@ namespace TellaRa.View
 
         private async void Carousel_OnItemSelected(object sender, CurrentItemChangedEventArgs e)
         {
-            if (_vm.ListBanner != null)
+            if (_vm.ListBanner != null && e.CurrentItem is Banner banner)
             {
-                // Waits the current banner's Intervalo in seconds before advancing; e.g. Intervalo
+                // Waits the shown banner's Intervalo in seconds before advancing; e.g. Intervalo
                 // 4 delays 4000 ms. Setting Position below raises CurrentItemChanged again, so each
-                // change schedules the next and the rotation keeps going by itself.
+                // change schedules the next and the rotation keeps going by itself. Only the
+                // latest change advances: one made during the wait, by hand or by the rotation,
+                // ends this one.
+                var mudanca = ++_mudancas;
+                item = _vm.ListBanner.IndexOf(banner);
                 await Task.Delay(_vm.ListBanner[item].Intervalo * 1000);
+                if (mudanca != _mudancas)
+                    return;
 
                 // After the last banner the carousel wraps to 0; with 3 banners, item runs 0, 1,
-                // 2, 0. An empty list would fail at the index above.
+                // 2, 0.
                 if (_vm.ListBanner.Count == item + 1)
                 {
                     Carousel.Position = 0;

@@ -27,6 +27,10 @@ namespace TellaRa.ViewModel
         private readonly IValidator<CadastroDesignerViewModel> _validator;
         private readonly INavigation _navigation;
         bool _editando = false;
+        /// <summary>
+        /// The city list and then the saved profile, loading in the background.
+        /// </summary>
+        Task _carregamento;
 
         public CadastroDesignerViewModel(INavigation navigation)
         {
@@ -35,13 +39,18 @@ namespace TellaRa.ViewModel
             Nome = AppConstants.Instance.UsuarioStatic.Nome;
             Email = AppConstants.Instance.UsuarioStatic.Email;
             CidadeCollection = new List<Cidade>();
-            Task.Run(async () => {
-                await BuscaCidades();
-            }).Wait();
+            // The city list loads in the background, so the screen is not held meanwhile, and the
+            // profile below waits for it, so the saved city is matched against a filled list. A
+            // list that fails to load is reported.
+            var cidades = Task.Run(async () => {
+                if (!await BuscaCidades())
+                    await UserDialogs.Instance.AlertAsync("Não foi possível carregar as cidades.", "Erro", "Ok");
+            });
 
             _validator = new CadastroDesignerValidation();
             DataNascimento = DateTime.Now;
-            Task.Run(async () => {
+            _carregamento = Task.Run(async () => {
+                await cidades;
                 await VerificarCadstro();
                 UserDialogs.Instance.HideLoading();
             });
@@ -214,6 +223,9 @@ namespace TellaRa.ViewModel
         /// </summary>
         async Task<bool> ExecuteSalvarCommand()
         {
+            // A save made while the saved profile still loads waits for it, so it updates that
+            // profile rather than creating another.
+            await _carregamento;
             LimparMensagens();
             var validator = _validator.Validate(this);
             if (validator.IsValid)
@@ -234,12 +246,11 @@ namespace TellaRa.ViewModel
                     {
                         JsonConvert.DeserializeObject<BaseResponse<OkResponse>>(response.Content);
 
-                        AppConstants.Instance.UsuarioStatic.CadastroCompleto = true;
-                        await AppConstants.Instance.Database.AtualizarUsuarioAsync(AppConstants.Instance.UsuarioStatic);
-
                         var responseCompletar = await App.RestService.PostAsync($"Usuario/CompletarCadastro/{AppConstants.Instance.UsuarioStatic.Id}", new { IdUsuario = AppConstants.Instance.UsuarioStatic.Id }, true);
                         if (responseCompletar != null && responseCompletar.StatusCode == System.Net.HttpStatusCode.OK && responseCompletar.ResponseStatus == ResponseStatus.Completed)
                         {
+                            AppConstants.Instance.UsuarioStatic.CadastroCompleto = true;
+                            await AppConstants.Instance.Database.AtualizarUsuarioAsync(AppConstants.Instance.UsuarioStatic);
                             UserDialogs.Instance.HideLoading();
                             await UserDialogs.Instance.AlertAsync("Cadastro atualizado com sucesso!", "Cadastro", "Ok");
                             await _navigation.PopAsync();
@@ -250,7 +261,11 @@ namespace TellaRa.ViewModel
                     }
 
                     if (response == null)
+                    {
+                        UserDialogs.Instance.HideLoading();
+                        await UserDialogs.Instance.AlertAsync("Encontramos um problema ao efetuar o cadastro, por favor tente novamente mais tarde!", "Erro", "Ok");
                         return false;
+                    }
 
                     var retornoErro = JsonConvert.DeserializeObject<BaseResponse<object>>(response.Content);
                     var listRetorno = App.RestService.TrataErros(retornoErro);

@@ -31,6 +31,10 @@ namespace TellaRa.ViewModel
         /// POST (create) or a PUT (update).
         /// </summary>
         bool _editando = false;
+        /// <summary>
+        /// The city list and then the saved profile, loading in the background.
+        /// </summary>
+        Task _carregamento;
 
         public string Nome { get; set; }
 
@@ -63,19 +67,22 @@ namespace TellaRa.ViewModel
             Nome = AppConstants.Instance.UsuarioStatic.Nome;
             Email = AppConstants.Instance.UsuarioStatic.Email;
             CidadeCollection = new List<Cidade>();
-            // Blocks the constructor until the city list has loaded, so VerificarCadstro below can
-            // match the saved city against a filled collection.
-            Task.Run(async () => {
-                await BuscaCidades();
-            }).Wait();
+            // The city list loads in the background, so the screen is not held meanwhile, and the
+            // profile below waits for it, so the saved city is matched against a filled list. A
+            // list that fails to load is reported.
+            var cidades = Task.Run(async () => {
+                if (!await BuscaCidades())
+                    await UserDialogs.Instance.AlertAsync("Não foi possível carregar as cidades.", "Erro", "Ok");
+            });
 
             _validator = new CadastroLojaValidation();
             // Default shown when there is no saved profile; a loaded profile overwrites it.
             DataNascimento = DateTime.Now;
             // Not awaited: the profile loads in the background and fields are set with explicit
-            // notifications as it arrives. HideLoading closes a loading dialog that this
-            // constructor never opens.
-            Task.Run(async () => {
+            // notifications as it arrives; a save waits for it. HideLoading closes a loading
+            // dialog that this constructor never opens.
+            _carregamento = Task.Run(async () => {
+                await cidades;
                 await VerificarCadstro();
                 UserDialogs.Instance.HideLoading();
             });
@@ -244,6 +251,9 @@ namespace TellaRa.ViewModel
         /// </summary>
         async Task<bool> ExecuteSalvarCommand()
         {
+            // A save made while the saved profile still loads waits for it, so it updates that
+            // profile rather than creating another.
+            await _carregamento;
             // Clears messages left by the previous attempt, so only the current failures are
             // shown.
             LimparMensagens();
@@ -269,27 +279,29 @@ namespace TellaRa.ViewModel
                     {
                         var okReturn = JsonConvert.DeserializeObject<BaseResponse<OkResponse>>(response.Content);
                         
-                        // The local flag is set and stored before the CompletarCadastro call. If
-                        // that call fails, the device still records the registration as complete.
-                        AppConstants.Instance.UsuarioStatic.CadastroCompleto = true;
-                        Usuario UsuarioSelecionado = AppConstants.Instance.UsuarioStatic;
-                        await AppConstants.Instance.Database.AtualizarUsuarioAsync(UsuarioSelecionado);
-                        
                         IRestResponse responseCompletar;
                         responseCompletar = await App.RestService.PostAsync($"Usuario/CompletarCadastro/{AppConstants.Instance.UsuarioStatic.Id}", new { IdUsuario = AppConstants.Instance.UsuarioStatic.Id }, true);
                     
                         if (responseCompletar != null && responseCompletar.StatusCode == System.Net.HttpStatusCode.OK && (responseCompletar.ResponseStatus == ResponseStatus.Completed))
                         {
+                            // The local flag is set and stored only once the server has completed
+                            // the registration.
+                            AppConstants.Instance.UsuarioStatic.CadastroCompleto = true;
+                            Usuario UsuarioSelecionado = AppConstants.Instance.UsuarioStatic;
+                            await AppConstants.Instance.Database.AtualizarUsuarioAsync(UsuarioSelecionado);
                             UserDialogs.Instance.HideLoading();
                             await UserDialogs.Instance.AlertAsync("Cadastro atualizado com sucesso!", "Cadastro", "Ok");
                             await _navigation.PopAsync();
                         }
                         else
                         {
-                            // With no response, the method returns without hiding the loading
-                            // dialog or alerting the user.
+                            // With no response, the loading dialog is hidden and the user alerted.
                             if (responseCompletar == null)
+                            {
+                                UserDialogs.Instance.HideLoading();
+                                await UserDialogs.Instance.AlertAsync("Encontramos um problema ao efetuar o cadastro, por favor tente novamente mais tarde!", "Erro", "Ok");
                                 return false;
+                            }
                         
                             var retornoErro = JsonConvert.DeserializeObject<BaseResponse<object>>(responseCompletar.Content);
                             var listRetorno = App.RestService.TrataErros(retornoErro);
@@ -302,7 +314,11 @@ namespace TellaRa.ViewModel
                     else
                     {
                         if (response == null)
+                        {
+                            UserDialogs.Instance.HideLoading();
+                            await UserDialogs.Instance.AlertAsync("Encontramos um problema ao efetuar o cadastro, por favor tente novamente mais tarde!", "Erro", "Ok");
                             return false;
+                        }
 
                         var retornoErro = JsonConvert.DeserializeObject<BaseResponse<object>>(response.Content);
                         var listRetorno = App.RestService.TrataErros(retornoErro);
@@ -410,12 +426,11 @@ namespace TellaRa.ViewModel
                         Notificar("Telefone");
 
                         // Matches on city/state text, case-insensitively. If nothing matches,
-                        // FirstOrDefault returns null and Cidade.Id throws. The catch then
-                        // swallows it, leaving Cidade unset. On a match, the server's city object
-                        // is assigned, not the collection entry. OrderBy(x => x) needs Cidade to
-                        // be comparable.
+                        // FirstOrDefault returns null and Cidade stays unset, to be picked again.
+                        // On a match, the server's city object is assigned, not the collection
+                        // entry. OrderBy(x => x) needs Cidade to be comparable.
                         var Cidade = CidadeCollection.Where(x => x.CidadeUf.ToLower().Equals(_cadastro.Data.Cidade.CidadeUf.ToLower())).OrderBy(x => x).FirstOrDefault();
-                        if (Cidade.Id > 0)
+                        if (Cidade?.Id > 0)
                             this.Cidade = _cadastro.Data.Cidade;
                         Notificar("Cidade");
                     }

@@ -32,6 +32,10 @@ namespace TellaRa.ViewModel
         /// (update) when saving.
         /// </summary>
         bool _editando = false;
+        /// <summary>
+        /// The city list and then the saved profile, loading in the background.
+        /// </summary>
+        Task _carregamento;
 
         public CadastroVendedorViewModel(INavigation navigation)
         {
@@ -42,18 +46,21 @@ namespace TellaRa.ViewModel
             Nome = AppConstants.Instance.UsuarioStatic.Nome;
             Email = AppConstants.Instance.UsuarioStatic.Email;
             CidadeCollection = new List<Cidade>();
-            // Blocks until the cities load, so the profile's city can be matched against the
-            // filled list.
-            Task.Run(async () => {
-                await BuscaCidades();
-            }).Wait();
+            // The city list loads in the background, so the screen is not held meanwhile, and the
+            // profile below waits for it, so the saved city is matched against a filled list. A
+            // list that fails to load is reported.
+            var cidades = Task.Run(async () => {
+                if (!await BuscaCidades())
+                    await UserDialogs.Instance.AlertAsync("Não foi possível carregar as cidades.", "Erro", "Ok");
+            });
 
             _validator = new CadastroVendedorValidation();
             // Default used until a loaded profile replaces it.
             DataNascimento = DateTime.Now;
-            // Runs in the background without awaiting. HideLoading closes a loading dialog this
-            // constructor does not open.
-            Task.Run(async () => {
+            // Runs in the background without awaiting; a save waits for it. HideLoading closes a
+            // loading dialog this constructor does not open.
+            _carregamento = Task.Run(async () => {
+                await cidades;
                 await VerificarCadstro();
                 UserDialogs.Instance.HideLoading();
             });
@@ -303,6 +310,9 @@ namespace TellaRa.ViewModel
         /// </summary>
         async Task<bool> ExecuteSalvarCommand()
         {
+            // A save made while the saved profile still loads waits for it, so it updates that
+            // profile rather than creating another.
+            await _carregamento;
             // Clears the previous attempt's messages, so only current failures are displayed.
             LimparMensagens();
             var validator = _validator.Validate(this);
@@ -327,25 +337,28 @@ namespace TellaRa.ViewModel
                     {
                         var okReturn = JsonConvert.DeserializeObject<BaseResponse<OkResponse>>(response.Content);
 
-                        // The local flag is saved before CompletarCadastro returns. If that call
-                        // fails, the device still shows the registration as complete.
-                        AppConstants.Instance.UsuarioStatic.CadastroCompleto = true;
-                        Usuario UsuarioSelecionado = AppConstants.Instance.UsuarioStatic;
-                        await AppConstants.Instance.Database.AtualizarUsuarioAsync(UsuarioSelecionado);
-                        
                         IRestResponse responseCompletar;
                         responseCompletar = await App.RestService.PostAsync($"Usuario/CompletarCadastro/{AppConstants.Instance.UsuarioStatic.Id}", new { IdUsuario = AppConstants.Instance.UsuarioStatic.Id }, true);
                         if (responseCompletar != null && responseCompletar.StatusCode == System.Net.HttpStatusCode.OK && (responseCompletar.ResponseStatus == ResponseStatus.Completed))
                         {
+                            // The local flag is saved only once the server has completed the
+                            // registration.
+                            AppConstants.Instance.UsuarioStatic.CadastroCompleto = true;
+                            Usuario UsuarioSelecionado = AppConstants.Instance.UsuarioStatic;
+                            await AppConstants.Instance.Database.AtualizarUsuarioAsync(UsuarioSelecionado);
                             UserDialogs.Instance.HideLoading();
                             await UserDialogs.Instance.AlertAsync("Cadastro atualizado com sucesso!", "Cadastro", "Ok");
                             await _navigation.PopAsync();
                         }
                         else
                         {
-                            // Returns without hiding the loading dialog or showing an alert.
+                            // Hides the loading dialog and alerts before returning.
                             if (responseCompletar == null)
+                            {
+                                UserDialogs.Instance.HideLoading();
+                                await UserDialogs.Instance.AlertAsync("Encontramos um problema ao efetuar o cadastro, por favor tente novamente mais tarde!", "Erro", "Ok");
                                 return false;
+                            }
 
                             var retornoErro = JsonConvert.DeserializeObject<BaseResponse<object>>(responseCompletar.Content);
                             var listRetorno = App.RestService.TrataErros(retornoErro);
@@ -358,7 +371,11 @@ namespace TellaRa.ViewModel
                     else
                     {
                         if (response == null)
+                        {
+                            UserDialogs.Instance.HideLoading();
+                            await UserDialogs.Instance.AlertAsync("Encontramos um problema ao efetuar o cadastro, por favor tente novamente mais tarde!", "Erro", "Ok");
                             return false;
+                        }
 
                         var retornoErro = JsonConvert.DeserializeObject<BaseResponse<object>>(response.Content);
                         var listRetorno = App.RestService.TrataErros(retornoErro);
@@ -496,10 +513,10 @@ namespace TellaRa.ViewModel
                         Notificar("UrlPhoto");
 
                         // A city/state text match among positive-Id cities. With no match, Cidade
-                        // is null and .Id throws, the catch ends the method, and Cidade stays
-                        // unset. The profile's own city object is the one assigned.
+                        // stays unset, to be picked again. The profile's own city object is the
+                        // one assigned.
                         var Cidade = CidadeCollection.Where(x => x.CidadeUf.ToLower().Equals(_cadastro.Data.Cidade.CidadeUf.ToLower()) && x.Id > 0 ).OrderBy(x=>x).FirstOrDefault();
-                        if (Cidade.Id > 0)
+                        if (Cidade?.Id > 0)
                             this.Cidade = _cadastro.Data.Cidade;
                         Notificar("Cidade");
 

@@ -93,9 +93,10 @@ namespace TellaRa.ViewModel
                 // The local push subscription is dropped before the server record, and the delete
                 // is not awaited, so Dispose returns without waiting for it.
                 CrossFirebasePushNotification.Current.Unsubscribe(TopicoEnum.Geral.ToString());
-                // The route joins the user id with a trailing 1; UsuarioStatic must be set here or
-                // this line throws.
-                App.RestService.DeleteAsync("TopicoUsuario/" + AppConstants.Instance.UsuarioStatic.Id + "/1");
+                // The route joins the user id with a trailing 1; without a loaded member only the
+                // device topic changes, as on the settings page.
+                if (AppConstants.Instance.UsuarioStatic != null)
+                    App.RestService.DeleteAsync("TopicoUsuario/" + AppConstants.Instance.UsuarioStatic.Id + "/1");
             }
 
             GC.SuppressFinalize(this);

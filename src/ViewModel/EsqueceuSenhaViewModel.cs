@@ -66,8 +66,7 @@ namespace TellaRa.ViewModel
             var result = _validator.Validate(this);
             if (result.IsValid)
             {
-                // Every path that shows the loading dialog below hides it before alerting, except
-                // when the service returns null.
+                // Every path that shows the loading dialog below hides it before alerting.
                 UserDialogs.Instance.ShowLoading();
 
                 var result2 = await _baseRestService.PostAsync("Usuario/RessetPassWd", new { Email });
@@ -101,6 +100,11 @@ namespace TellaRa.ViewModel
                     var msg = string.Join("\n ", listMessages);
 
                     await UserDialogs.Instance.AlertAsync("Erro ao processar a requisição.\n" + msg, "Erro", "Ok");
+                }
+                else
+                {
+                    UserDialogs.Instance.HideLoading();
+                    await UserDialogs.Instance.AlertAsync("Erro ao processar a requisição.\n", "Erro", "Ok");
                 }
             }
 

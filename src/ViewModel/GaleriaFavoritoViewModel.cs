@@ -1,3 +1,4 @@
+using Acr.UserDialogs;
 using TellaRa.Data;
 using TellaRa.Model;
 using TellaRa.Util;
@@ -45,8 +46,8 @@ namespace TellaRa.ViewModel
         }
 
         /// <summary>
-        /// async void: exceptions cannot reach the caller, so all of them are swallowed here and
-        /// the list simply stays empty.
+        /// async void: exceptions cannot reach the caller, so all of them are caught here, the
+        /// list stays empty and an alert tells of the failure.
         /// </summary>
         private async void CarregarItens()
         {
@@ -74,10 +75,13 @@ namespace TellaRa.ViewModel
                     ListGaleriaItem = ListGaleriaItem.Where(p => listaFavorito.Any(f => f.Id == p.Id)).ToList();
                     Items = new FlowObservableCollection<object>(ListGaleriaItem);
                 }
+                else
+                    await UserDialogs.Instance.AlertAsync("Não foi possível carregar os favoritos.", "Erro", "Ok");
 
             }
             catch
             {
+                await UserDialogs.Instance.AlertAsync("Não foi possível carregar os favoritos.", "Erro", "Ok");
             }
         }
 

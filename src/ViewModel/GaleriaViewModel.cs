@@ -1,3 +1,4 @@
+using Acr.UserDialogs;
 using TellaRa.Data;
 using TellaRa.Model;
 using TellaRa.Util;
@@ -28,15 +29,14 @@ namespace TellaRa.ViewModel
         {
             _baseRestService = new BaseRestService();
             _navigation = navigation;
-            // Loading is fire-and-forget; ListGaleriaItem is null until it completes, so search or
-            // filter used earlier would throw.
+            // Loading is fire-and-forget; ListGaleriaItem is null until it completes, and search or
+            // filter used earlier leave the gallery as it is.
             CarregarItens(galeriaCategoria);
             IconeFiltroFavorito = "ic_favorite_border_w.png";
         }
 
         /// <summary>
-        /// async void with an empty catch: any failure leaves the gallery empty and is never
-        /// reported.
+        /// async void: any failure leaves the gallery empty and is reported in an alert.
         /// </summary>
         private async void CarregarItens(GaleriaCategoria galeriaCategoria)
         {
@@ -58,10 +58,13 @@ namespace TellaRa.ViewModel
 
                     Items = new FlowObservableCollection<object>(ListGaleriaItem);
                 }
+                else
+                    await UserDialogs.Instance.AlertAsync("Não foi possível carregar a galeria.", "Erro", "Ok");
 
             }
             catch
             {
+                await UserDialogs.Instance.AlertAsync("Não foi possível carregar a galeria.", "Erro", "Ok");
             }
         }
 
@@ -125,9 +128,11 @@ namespace TellaRa.ViewModel
                     // A null search becomes empty, which Contains matches for every item,
                     // restoring the full list.
                     var keyword = (_search ?? string.Empty).ToLower();
-                    // Case-insensitive match on description or reference; both must be non-null
-                    // for every item.
-                    var linqResult = ListGaleriaItem.Where(c => c.Descricao.ToLower().Contains(keyword) || c.Referencia.ToLower().Contains(keyword)).ToList();
+                    // Case-insensitive match on description or reference; an item without one is
+                    // matched on the other. Before the list has loaded there is nothing to search.
+                    if (ListGaleriaItem == null)
+                        return;
+                    var linqResult = ListGaleriaItem.Where(c => c.Descricao?.ToLower().Contains(keyword) == true || c.Referencia?.ToLower().Contains(keyword) == true).ToList();
                     // Searching replaces Items regardless of the favourites toggle, so the icon
                     // can show filtered while results are unfiltered.
                     Items = new FlowObservableCollection<object>(linqResult);
@@ -143,7 +148,9 @@ namespace TellaRa.ViewModel
                 return _onFiltrarCommand ?? (_onFiltrarCommand = new Command(async () =>
                 {
                     // Toggles between favourites only and the full list, keeping the icon and
-                    // IsFiltrado in step.
+                    // IsFiltrado in step; before the list has loaded there is nothing to toggle.
+                    if (ListGaleriaItem == null)
+                        return;
                     if (!IsFiltrado)
                     {
                         IsFiltrado = true;

@@ -108,9 +108,9 @@ namespace TellaRa.ViewModel
                 if (resultLogin)
                 {
                     UserDialogs.Instance.ShowLoading();
-                    // The user data load runs on the thread pool and is waited on, so the main
-                    // page is built only after it completes.
-                    Task.Run(async () => await AppConstants.Instance.CarregaDadosDoUsuario()).Wait();
+                    // The user data load runs on the thread pool and is awaited, so the main page
+                    // is built only after it completes and the screen is not held meanwhile.
+                    await Task.Run(async () => await AppConstants.Instance.CarregaDadosDoUsuario());
                     UserDialogs.Instance.HideLoading();
 
 
@@ -153,8 +153,9 @@ namespace TellaRa.ViewModel
 
         #region Métodos Auxiliares
         /// <summary>
-        /// Returns true only for a 200 answer with a completed response. A null response or any
-        /// other status returns false. The loading dialog is hidden on every return path.
+        /// Returns true only for a 200 answer with a completed response that carries a token. A
+        /// null response or any other status returns false. The loading dialog is hidden on every
+        /// return path.
         /// </summary>
         private async Task<bool> LogarAsync()
         {
@@ -180,11 +181,11 @@ namespace TellaRa.ViewModel
                 {
                     var result = JsonConvert.DeserializeObject<BaseResponse<LoginResponse>>(response.Content);
 
-                    // ReadJwtToken only parses the token so its claims can be read.
-                    var decodedToken = new JwtSecurityTokenHandler().ReadJwtToken(result.Data.Token);
-
                     try
                     {
+                        // ReadJwtToken only parses the token so its claims can be read.
+                        var decodedToken = new JwtSecurityTokenHandler().ReadJwtToken(result.Data.Token);
+
                         // This is the standard e-mail address claim type URI.
                         email = decodedToken.Claims.FirstOrDefault(e => e.Type.Equals("http://schemas.xmlsoap.org/ws/2005/05/identity/claims/emailaddress"))?.Value;
 
@@ -196,8 +197,8 @@ namespace TellaRa.ViewModel
                         await UserDialogs.Instance.AlertAsync("Falha ao carregar os dados do usuário!", "Erro", "Ok");
                     }
 
-                    // With no token, nothing is stored, yet the method still reports success.
-                    if (result.Data.Token != null)
+                    // With no token, nothing is stored and the method reports failure.
+                    if (result.Data?.Token != null)
                     {
                         await Armazenamento.Instance.SaveApplicationProperty("token", result.Data.Token);
                         await Armazenamento.Instance.SaveApplicationProperty("email", email);
@@ -212,7 +213,7 @@ namespace TellaRa.ViewModel
 
                     UserDialogs.Instance.HideLoading();
 
-                    return true;
+                    return result.Data?.Token != null;
                 }
                 else
                 {

@@ -163,6 +163,11 @@ namespace TellaRa.ViewModel
 
 							await UserDialogs.Instance.AlertAsync(stringErro, "Erro", "Ok");
 						}
+						else
+						{
+							UserDialogs.Instance.HideLoading();
+							await UserDialogs.Instance.AlertAsync("Encontramos um problema ao efetuar o cadastro, por favor tente novamente mais tarde!", "Erro", "Ok");
+						}
 
 					}
 				}

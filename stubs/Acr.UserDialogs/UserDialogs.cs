@@ -16,6 +16,7 @@ namespace Acr.UserDialogs
 
         public void HideLoading()
         {
+            Console.WriteLine("[Carregado]");
         }
 
         public Task AlertAsync(string message, string title = null, string okText = null)

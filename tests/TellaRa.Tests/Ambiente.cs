@@ -52,6 +52,43 @@ namespace TellaRa.Tests
             }
         }
 
+        /// <summary>
+        /// An address where nothing answers: the app gets no response.
+        /// </summary>
+        public const string SemConexao = "http://127.0.0.1:1/";
+
+        /// <summary>
+        /// Whether the loading indicator shows: it was shown last and not hidden since.
+        /// </summary>
+        public static bool Carregando => Saida.LastIndexOf("[Carregando]") > Saida.LastIndexOf("[Carregado]");
+
+        /// <summary>
+        /// Runs with the app pointed at another back end, then at the stand-in again.
+        /// </summary>
+        public static void ComServidor(string endereco, Action acao)
+        {
+            Constants.UrlBase = endereco;
+            try
+            {
+                acao();
+            }
+            finally
+            {
+                Constants.UrlBase = Servidor;
+            }
+        }
+
+        /// <summary>
+        /// A back end of its own on a free loopback port, with the routes given; its address.
+        /// </summary>
+        public static string OutroServidor(Action<WebApplication> rotas)
+        {
+            var api = WebApplication.Create(new[] { "--urls", "http://127.0.0.1:0", "--Logging:LogLevel:Default=Warning" });
+            rotas(api);
+            api.StartAsync().Wait();
+            return api.Urls.First() + "/";
+        }
+
         public static string EmailNovo() => $"membro{Interlocked.Increment(ref _contador)}@teste.example";
 
         /// <summary>
@@ -102,6 +139,17 @@ namespace TellaRa.Tests
             Plataforma.Executar(() => vm.EntrarCommand.Execute(null));
             Esperar(() => Application.Current.MainPage is MasterDetailPageMain);
             return email;
+        }
+
+        /// <summary>
+        /// Starts with a saved session whose member neither the local database nor the server has.
+        /// </summary>
+        public static void IniciarSemMembro()
+        {
+            Entrar();
+            Executar(() => Armazenamento.Instance.SaveApplicationProperty("email", "ninguem@teste.example").Wait());
+            AppConstants.Instance.Database.ApagarDatabase();
+            Iniciar(limpar: false);
         }
 
         public static void Esperar(Func<bool> condicao, int segundos = 10)

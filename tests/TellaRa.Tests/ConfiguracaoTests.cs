@@ -1,7 +1,10 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Windows.Input;
 using ApiServer;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Http;
 using Plugin.FirebasePushNotification;
 using TellaRa.Behaviors;
 using TellaRa.Model;
@@ -28,6 +31,7 @@ namespace TellaRa.Tests
             var configuracao = Atual();
             Executar(() => Achar<ListView>(configuracao).NotifyRowTapped(entrada, null));
             Esperar(() => Atual() != configuracao);
+            Esperar(() => !Carregando);
             return Atual();
         }
 
@@ -67,6 +71,19 @@ namespace TellaRa.Tests
             Esperar(() => !CrossFirebasePushNotification.Current.Topicos.Contains("Geral"));
         }
 
+        [Fact]
+        public void NotificacoesSemMembroCarregadoDeixamOTopicoGeralSoNoAparelho()
+        {
+            IniciarSemMembro();
+            var pagina = AbrirConfiguracao(0);
+
+            foreach (var descricao in new[] { "Promoções", "Lançamentos", "Dicas" })
+                Executar(() => Chave(pagina, descricao).IsToggled = false);
+            Executar(() => Atual().Navigation.PopAsync()).Wait();
+
+            Assert.DoesNotContain("Geral", CrossFirebasePushNotification.Current.Topicos);
+        }
+
         [Theory]
         [InlineData(TipoDocumento.Cpf, 14, "123a456789012", "123.456.789-01")]
         [InlineData(TipoDocumento.Cnpj, 18, "12345678000199", "12.345.678/0001-99")]
@@ -85,10 +102,65 @@ namespace TellaRa.Tests
         {
             Executar(() => ((System.Windows.Input.ICommand)pagina.BindingContext.GetType().GetProperty("StartCidades").GetValue(pagina.BindingContext)).Execute(null));
             var cidades = Assert.IsType<CidadesPage>(Atual());
-            Executar(() => cidades.FindByName<SearchBar>("CidadeSearchBar").Text = busca);
             var lista = cidades.FindByName<ListView>("CidadeListView");
+            Executar(() => cidades.FindByName<SearchBar>("CidadeSearchBar").Text = "x");
+            Executar(() => cidades.FindByName<SearchBar>("CidadeSearchBar").Text = null);
+            Assert.Equal(3, Executar(() => lista.ItemsSource.Cast<Cidade>().Count()));
+            Executar(() => cidades.FindByName<SearchBar>("CidadeSearchBar").Text = busca);
             Executar(() => lista.SelectedItem = lista.ItemsSource.Cast<Cidade>().Single());
             Esperar(() => Atual() == pagina);
+        }
+
+        /// <summary>
+        /// A back end that takes the profile and never answers its completion.
+        /// </summary>
+        static readonly Lazy<string> SemCompletar = new Lazy<string>(() => OutroServidor(api =>
+        {
+            api.MapPost("Usuario/Complemento", () => new { Success = true, Data = new { } });
+            api.MapPost("Usuario/CompletarCadastro/{id}", (HttpContext contexto) => contexto.Abort());
+        }));
+
+        /// <summary>
+        /// Saves with no answer to the save, then with none to the completion: each time an alert
+        /// and the loading ends, and the member is not marked complete.
+        /// </summary>
+        static void SalvarSemResposta(ICommand salvar)
+        {
+            foreach (var endereco in new[] { SemConexao, SemCompletar.Value })
+            {
+                var inicio = Saida.Length;
+                ComServidor(endereco, () =>
+                {
+                    Executar(() => salvar.Execute(null));
+                    Esperar(() => Saida.Substring(inicio).Contains("[Alerta] Erro: Encontramos um problema ao efetuar o cadastro"));
+                });
+                Assert.False(Carregando);
+            }
+            Assert.False(AppConstants.Instance.UsuarioStatic.CadastroCompleto);
+            Assert.False(AppConstants.Instance.Database.BuscarUsuarioPorEmail(AppConstants.Instance.UsuarioStatic.Email).Result.CadastroCompleto);
+        }
+
+        [Fact]
+        public void CadastrosAbremSemEsperarAListaDeCidades()
+        {
+            Entrar();
+            var inicio = Saida.Length;
+            var lento = OutroServidor(api => api.MapGet("Cidade", async () =>
+            {
+                await System.Threading.Tasks.Task.Delay(2000);
+                return new object[0];
+            }));
+
+            ComServidor(lento, () =>
+            {
+                foreach (var abrir in new Func<Page>[] { () => new CadastroVendedorPage(), () => new CadastroLojaPage(), () => new CadastroDesignerPage() })
+                {
+                    var relogio = System.Diagnostics.Stopwatch.StartNew();
+                    Executar(abrir);
+                    Assert.True(relogio.ElapsedMilliseconds < 1000, $"{relogio.ElapsedMilliseconds} ms");
+                }
+            });
+            Esperar(() => Saida.Substring(inicio).Split("[Carregado]").Length == 4);
         }
 
         [Fact]
@@ -126,6 +198,7 @@ namespace TellaRa.Tests
             EscolherCidade(pagina, "curi");
             Assert.Equal("Curitiba/PR", vm.Cidade.CidadeUf);
 
+            SalvarSemResposta(vm.SalvarCommand);
             Executar(() => vm.SalvarCommand.Execute(null));
             Esperar(() => Atual() is ConfiguracaoPage);
             Assert.Equal("12.345.678/0001-99", (string)Banco.Complementos[id]["CnpjLoja"]);
@@ -161,6 +234,7 @@ namespace TellaRa.Tests
 
             Digitar(pagina, "Endereço", "Praça da Sé");
             EscolherCidade(pagina, "paulo");
+            SalvarSemResposta(vm.SalvarCommand);
             Executar(() => vm.SalvarCommand.Execute(null));
             Esperar(() => Atual() is ConfiguracaoPage);
             Assert.Equal("12.345.678/0001-99", (string)Banco.Complementos[id]["CpfCnpj"]);
@@ -189,6 +263,7 @@ namespace TellaRa.Tests
 
             Digitar(pagina, "CREA/ADB", "A-123");
             vm.SexoId = 1;
+            SalvarSemResposta(vm.SalvarCommand);
             Executar(() => vm.SalvarCommand.Execute(null));
             Esperar(() => Atual() is ConfiguracaoPage);
             Assert.Equal("A-123", (string)Banco.Complementos[id]["CreaAdb"]);

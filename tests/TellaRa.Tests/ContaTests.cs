@@ -1,5 +1,6 @@
 using System.Linq;
 using ApiServer;
+using Microsoft.AspNetCore.Builder;
 using TellaRa.Util;
 using TellaRa.View;
 using TellaRa.ViewModel;
@@ -59,6 +60,14 @@ namespace TellaRa.Tests
             Executar(() => vm.SignUpCommand.Execute(null));
             Esperar(() => Saida.Contains("E-mail já cadastrado."));
             Assert.Equal(string.Empty, vm.NomeErro);
+
+            vm.Email = EmailNovo();
+            ComServidor(SemConexao, () =>
+            {
+                Executar(() => vm.SignUpCommand.Execute(null));
+                Esperar(() => Saida.Contains("[Alerta] Erro: Encontramos um problema ao efetuar o cadastro"));
+            });
+            Assert.False(Carregando);
         }
 
         [Fact]
@@ -79,6 +88,17 @@ namespace TellaRa.Tests
             Assert.Equal(string.Empty, vm.EmailErro);
             Assert.IsType<LoginPage>(Atual());
             Assert.Null(Armazenamento.Instance.LoadApplicationProperty<string>("token"));
+
+            // A back end that signs in without a token: no session, and the loading ends.
+            vm.Senha = "segredo1";
+            ComServidor(OutroServidor(api => api.MapPost("login", () => new { Success = true, Data = new { } })), () =>
+            {
+                Executar(() => vm.EntrarCommand.Execute(null));
+                Esperar(() => Saida.Contains("[Alerta] Erro: Falha ao carregar os dados do usuário!"));
+            });
+            Assert.False(Carregando);
+            Assert.IsType<LoginPage>(Atual());
+            Assert.Null(Armazenamento.Instance.LoadApplicationProperty<string>("token"));
         }
 
         [Fact]
@@ -97,6 +117,16 @@ namespace TellaRa.Tests
             vm.Email = "ninguem@teste.example";
             Executar(() => vm.EnviarCommand.Execute(null));
             Esperar(() => Saida.Contains("[Alerta] Erro: Erro ao processar a requisição."));
+
+            vm.Email = email;
+            var inicio = Saida.Length;
+            ComServidor(SemConexao, () =>
+            {
+                Executar(() => vm.EnviarCommand.Execute(null));
+                Esperar(() => Saida.Substring(inicio).Contains("[Alerta] Erro: Erro ao processar a requisição."));
+            });
+            Assert.False(Carregando);
+            Assert.IsType<EsqueceuSenhaPage>(Atual());
 
             vm.Email = email;
             Executar(() => vm.EnviarCommand.Execute(null));

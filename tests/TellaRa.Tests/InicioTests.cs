@@ -27,8 +27,18 @@ namespace TellaRa.Tests
 
             Assert.IsType<MasterDetailPageMain>(Application.Current.MainPage);
             Assert.Equal(email, AppConstants.Instance.UsuarioStatic.Email);
-            Assert.NotNull(AppConstants.Instance.Database.BuscarUsuarioPorEmail(email).Result);
+            // The server's copy replaces the local row in the background.
+            Esperar(() => AppConstants.Instance.Database.BuscarUsuarioPorEmail(email).Result != null);
             Assert.Equal(Model.TipoPerfilEnum.Vendedor, AppConstants.Instance.UsuarioStatic.Perfis.Single().TipoPerfil);
+        }
+
+        [Fact]
+        public void ComSessaoDeMembroQueOServidorNaoTemMostraOMenuSemMembro()
+        {
+            IniciarSemMembro();
+
+            Assert.IsType<MasterDetailPageMain>(Application.Current.MainPage);
+            Assert.Null(AppConstants.Instance.UsuarioStatic);
         }
 
         [Fact]

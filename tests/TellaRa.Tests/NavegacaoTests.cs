@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Threading;
 using DLToolkit.Forms.Controls;
 using SuaveControls.DynamicStackLayout;
 using TellaRa.Behaviors;
@@ -43,6 +44,19 @@ namespace TellaRa.Tests
             // The renderer shows the first banner once the items arrive; the rotation goes on from there.
             Executar(() => home.FindByName<CarouselView>("Carousel").CurrentItem = vm.MyItemsSource[0]);
             Esperar(() => vm.Position == 1, 8);
+            // The renderer shows the second banner; during its wait the user swipes back to the
+            // first, which alone moves on, after its own interval.
+            var carrossel = home.FindByName<CarouselView>("Carousel");
+            Executar(() => carrossel.CurrentItem = vm.MyItemsSource[1]);
+            Thread.Sleep(200);
+            Executar(() =>
+            {
+                carrossel.Position = 0;
+                carrossel.CurrentItem = vm.MyItemsSource[0];
+            });
+            Thread.Sleep(3500);
+            Assert.Equal(0, vm.Position);
+            Esperar(() => vm.Position == 1, 2);
 
             Executar(() => vm.MyItemsSource[0].TapCommand.Execute(null));
             Executar(() => vm.MyItemsSource[1].TapCommand.Execute(null));
@@ -85,6 +99,9 @@ namespace TellaRa.Tests
             Assert.Equal(new[] { 12 }, vm.Items.Cast<GaleriaItem>().Select(i => i.Id));
             Executar(() => Achar<SearchBar>(pagina).Text = "");
             Assert.Equal(2, vm.Items.Count);
+            Executar(() => Achar<SearchBar>(pagina).Text = "est-205");
+            Executar(() => Achar<SearchBar>(pagina).Text = null);
+            Assert.Equal(2, vm.Items.Count);
 
             AppConstants.Instance.Database.SalvarGaleriaItemAsync(vm.ListGaleriaItem[0]).Wait();
             Executar(() => vm.Filtrar.Execute(null));
@@ -97,6 +114,28 @@ namespace TellaRa.Tests
             Executar(() => lista.NotifyRowTapped(1, null));
             Esperar(() => Atual() is ItemDetalhePage);
             Assert.Equal("Poltrona Brisa", Atual().Title);
+        }
+
+        [Fact]
+        public void GaleriaEFavoritosSemServidorAvisamEPesquisaEFiltroNaoQuebram()
+        {
+            Entrar();
+            GaleriaPage pagina = null;
+            ComServidor(SemConexao, () =>
+            {
+                pagina = Abrir(Executar(() => new GaleriaPage(new GaleriaCategoria { Id = 1 })));
+                Esperar(() => Saida.Contains("[Alerta] Erro: Não foi possível carregar a galeria."));
+                Abrir(Executar(() => new GaleriaFavoritosPage()));
+                Esperar(() => Saida.Contains("[Alerta] Erro: Não foi possível carregar os favoritos."));
+            });
+            var vm = Em<GaleriaViewModel>(pagina);
+
+            vm.Search = "aurora";
+            Executar(() => vm.SearchCommand.Execute(null));
+            Executar(() => vm.Filtrar.Execute(null));
+            Thread.Sleep(200);
+            Assert.Equal("ic_favorite_border_w.png", vm.IconeFiltroFavorito);
+            Assert.DoesNotContain("[Erro]", Saida);
         }
 
         [Fact]
@@ -191,6 +230,8 @@ namespace TellaRa.Tests
             Esperar(() => vm.Items?.Count == 2);
             Executar(() => Achar<SearchBar>(pagina).Text = "mesa");
             Assert.Equal(new[] { 21 }, vm.Items.Cast<GaleriaItem>().Select(i => i.Id));
+            Executar(() => Achar<SearchBar>(pagina).Text = null);
+            Assert.Equal(2, vm.Items.Count);
         }
 
         [Fact]
