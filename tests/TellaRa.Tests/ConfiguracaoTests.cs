@@ -103,10 +103,11 @@ namespace TellaRa.Tests
             Executar(() => ((System.Windows.Input.ICommand)pagina.BindingContext.GetType().GetProperty("StartCidades").GetValue(pagina.BindingContext)).Execute(null));
             var cidades = Assert.IsType<CidadesPage>(Atual());
             var lista = cidades.FindByName<ListView>("CidadeListView");
-            Executar(() => cidades.FindByName<SearchBar>("CidadeSearchBar").Text = "x");
-            Executar(() => cidades.FindByName<SearchBar>("CidadeSearchBar").Text = null);
+            var pesquisa = cidades.FindByName<SearchBar>("CidadeSearchBar");
+            Executar(() => pesquisa.Text = "x");
+            Executar(() => pesquisa.Text = null);
             Assert.Equal(3, Executar(() => lista.ItemsSource.Cast<Cidade>().Count()));
-            Executar(() => cidades.FindByName<SearchBar>("CidadeSearchBar").Text = busca);
+            Executar(() => pesquisa.Text = busca);
             Executar(() => lista.SelectedItem = lista.ItemsSource.Cast<Cidade>().Single());
             Esperar(() => Atual() == pagina);
         }

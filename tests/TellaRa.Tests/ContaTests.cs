@@ -128,7 +128,6 @@ namespace TellaRa.Tests
             Assert.False(Carregando);
             Assert.IsType<EsqueceuSenhaPage>(Atual());
 
-            vm.Email = email;
             Executar(() => vm.EnviarCommand.Execute(null));
             Esperar(() => Atual() is LoginPage);
             Assert.Contains("E-mail enviado com sucesso", Saida);

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using TellaRa.Data;
-using TellaRa.Util;
 using Xunit;
 
 namespace TellaRa.Tests
@@ -16,17 +15,11 @@ namespace TellaRa.Tests
             Assert.Equal(new[] { "E-mail já cadastrado." }, servico.TrataErros(new BaseResponse<object> { Errors = new List<string> { "E-mail já cadastrado." } }));
             Assert.Equal(new[] { "Erro ao processar a requisição." }, servico.TrataErros(null));
 
-            var servidor = Constants.UrlBase;
-            Constants.UrlBase = "http://127.0.0.1:1/";
-            try
+            Ambiente.ComServidor(Ambiente.SemConexao, () =>
             {
                 Assert.False(servico.TemConexao());
                 Assert.Null(servico.GetAsync("Cidade", "").Result);
-            }
-            finally
-            {
-                Constants.UrlBase = servidor;
-            }
+            });
         }
     }
 }

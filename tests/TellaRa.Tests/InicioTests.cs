@@ -1,5 +1,4 @@
 using System.Linq;
-using TellaRa.Util;
 using TellaRa.View;
 using Xamarin.Forms;
 using Xunit;
@@ -45,17 +44,11 @@ namespace TellaRa.Tests
         public void ComSessaoSalvaESemConexaoMostraConexaoPage()
         {
             Entrar();
-            var servidor = Constants.UrlBase;
-            Constants.UrlBase = "http://127.0.0.1:1/";
-            try
+            ComServidor(SemConexao, () =>
             {
                 Iniciar(limpar: false);
                 Assert.IsType<ConexaoPage>(Atual());
-            }
-            finally
-            {
-                Constants.UrlBase = servidor;
-            }
+            });
         }
     }
 }

@@ -42,11 +42,11 @@ namespace TellaRa.Tests
             Assert.Equal(new[] { "selected_circle.png", "unselected_circle.png" },
                 Executar(() => Achar<CarouselIndicators>(home).Children.Cast<Image>().Select(i => ((FileImageSource)i.Source).File).ToArray()));
             // The renderer shows the first banner once the items arrive; the rotation goes on from there.
-            Executar(() => home.FindByName<CarouselView>("Carousel").CurrentItem = vm.MyItemsSource[0]);
+            var carrossel = home.FindByName<CarouselView>("Carousel");
+            Executar(() => carrossel.CurrentItem = vm.MyItemsSource[0]);
             Esperar(() => vm.Position == 1, 8);
             // The renderer shows the second banner; during its wait the user swipes back to the
             // first, which alone moves on, after its own interval.
-            var carrossel = home.FindByName<CarouselView>("Carousel");
             Executar(() => carrossel.CurrentItem = vm.MyItemsSource[1]);
             Thread.Sleep(200);
             Executar(() =>
